@@ -78,7 +78,7 @@ public class TitleLayer : LayerBase
                     _dispIconList.Add(new IconObject(iconStatus));
                 } else {
                     // 回数分 同じ値を設定させる。
-                    int cnt = int.Parse(iconStatus[5]);
+                    int cnt = int.Parse(iconStatus[4]);
                     for (int i = 0; i < cnt; ++i) {
                         iconList.Add(line);
                     }
