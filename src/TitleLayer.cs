@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -86,7 +87,10 @@ public class TitleLayer : LayerBase
             }
             // ランダムに表示する
             int numMax = 4 - _dispIconList.Count;
-            for(int i = 0; i < numMax; ++i) {
+            // 表示していない別アプリの数まで
+            int restCnt = iconList.Select(l => l.Split(' ')[0]).Distinct()
+                .Count(id => !_dispIconList.Exists(icon => id.Equals(icon.GetAppId())));
+            for(int i = 0; i < numMax && i < restCnt; ++i) {
                 int idx = RandomIdx(iconList);
                 string[] tmpIcon = iconList[idx].Split(' ');
                 _dispIconList.Add(new IconObject(tmpIcon));
@@ -101,11 +105,12 @@ public class TitleLayer : LayerBase
                 ++idxCnt;
             }
         }
+        request.Dispose();
     }
 
     /// <summary>
-    /// Draws again until an app not yet shown comes up; recursion does not end if too few distinct
-    /// apps are left.
+    /// Draws again until an app not yet shown comes up; IconAd draws no more often than such apps
+    /// are left, so the recursion ends.
     /// </summary>
     private int RandomIdx(List<string> iconList) {
         int idx = UnityEngine.Random.Range(0, iconList.Count);
@@ -138,6 +143,7 @@ public class TitleLayer : LayerBase
                 _iconNew.gameObject.SetActive(true);
             }
         }
+        req.Dispose();
     }
 
     // アイコンを押下された時

@@ -73,6 +73,12 @@ public class JobTests {
         Assert.Equal("App1", Get<Text>("IconName1").text);
         Assert.Null(GameObject.Find("Icon1"));
         Assert.Null(GameObject.Find("IconNew"));
+
+        // Fewer other apps than free slots: those are shown once each, and the title does not hang.
+        File.WriteAllText(list, "app1 App1 https://icons.example/none.png https://store.example/1 1\napp2 App2 https://icons.example/none.png https://store.example/2 3\n");
+        Run("scene Title", "wait 0.1");
+        Assert.Equal("App2", Get<Text>("IconName2").text);
+        Assert.Contains("open https://store.example/2", Run("send Main Camera BtnIcon 1"));
     }
 
     [Fact]

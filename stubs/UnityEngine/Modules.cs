@@ -80,7 +80,7 @@ namespace UnityEngine.Networking {
         }
     }
 
-    public class UnityWebRequest {
+    public class UnityWebRequest : IDisposable {
         public const string kHttpVerbGET = "GET";
         private readonly Uri _uri;
         public string method = kHttpVerbGET;
@@ -112,6 +112,11 @@ namespace UnityEngine.Networking {
                 downloadHandler.Receive(file);
             }
             return new UnityWebRequestAsyncOperation { isDone = true };
+        }
+
+        // Lets go of the received data, as the engine frees its buffers.
+        public void Dispose() {
+            downloadHandler = null;
         }
     }
 
