@@ -80,8 +80,6 @@ public class Player : MonoBehaviour
         }
 
         float velY = _rigid.velocity.y;
-        float velX = _rigid.velocity.x;
-        Vector3 pos = transform.localScale;
         // 右か左に移動
         if( _moveSt == _MOVE_LEFT) {
             // Force is applied every frame while a button is held, so the push scales with frame
@@ -92,7 +90,6 @@ public class Player : MonoBehaviour
             _rigid.AddForce(_MOVE_ANGLE * _MOVE_POWER);
             _render.sprite = _rightImg;
         }
-        transform.localScale = pos;
 
         // ムーブ移動力のリセット
         float movePower = _rigid.velocity.x;
