@@ -31,10 +31,10 @@ public class EditLayer : LayerBase
                 _btnOffImg1 = obj.GetComponent<Image>();
             } else if (obj.name == "BtnSoundOn") {
                 _btnOn = obj.GetComponent<Button>();
-                _btnOn.GetComponent<Button>().onClick.AddListener(() => { SoundOn(); });
+                _btnOn.onClick.AddListener(() => { SoundOn(); });
             } else if (obj.name == "BtnSoundOff") {
                 _btnOff = obj.GetComponent<Button>();
-                _btnOff.GetComponent<Button>().onClick.AddListener(() => { SoundOff(); });
+                _btnOff.onClick.AddListener(() => { SoundOff(); });
             }
         }
         // All six children must be found before this call, or the sprite swap hits null.
