@@ -24,7 +24,7 @@ public class AdManager : MonoBehaviour {
     private const string _ANDROID_UNIT_INTER_ID = "ANDROID_ADMOB_INTERSTITIAL_UNIT_ID";
 
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
-    private static void RuntimeTest() {
+    private static void CreateOnLoad() {
         GameObject result = new GameObject("AdManager", typeof(AdManager));
         if (result == null) {
             Debug.Log("AdManager 初期化失敗");

@@ -11,7 +11,7 @@ public class AudioManager : MonoBehaviour {
     private Dictionary<string, AudioClip> _soundDict;
 
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
-    private static void RuntimeTest() {
+    private static void CreateOnLoad() {
         GameObject result = new GameObject("AudioManager", typeof(AudioManager));
         if (result == null) {
             Debug.Log("AudioManager 初期化失敗");
